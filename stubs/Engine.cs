@@ -84,8 +84,6 @@ namespace UnityEngine
 
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() where T : class => gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() where T : class => gameObject.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>() where T : class => gameObject.GetComponentInParent<T>();
 
         internal virtual void Begin() { }
@@ -234,8 +232,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
-        public static void InitState(int seed) => random = new System.Random(seed);
+        static readonly System.Random random = new System.Random();
         public static int Range(int min, int max) => random.Next(min, max);
         public static float Range(float min, float max) => min + (max - min) * random.Next((1 << 24) + 1) / (1 << 24);
     }

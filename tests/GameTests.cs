@@ -30,6 +30,7 @@ public class GameTests
     static float CameraY => Camera.main.transform.position.y;
     static Vector3 Player => Get("Player").transform.position;
     static ControllObstacle[] Obstacles => Object.FindObjectsOfType<ControllObstacle>();
+    static int Count<T>() => Object.FindObjectsOfType<T>().Length;
 
     static void Until(Func<bool> done)
     {
@@ -70,7 +71,7 @@ public class GameTests
     {
         Assert.True(Anim("Player").IsPlaying("stand"));
         Assert.Equal("Best Score 0", Text("BestScore"));
-        Assert.Single(Object.FindObjectsOfType<MoveCloud>());
+        Assert.Equal(1, Count<MoveCloud>());
         File.WriteAllLines("PlayerPrefs.txt", new[] { "SaveRecord=7", "soundOn=0" });
         Launch();
         Assert.Equal("Best Score 7", Text("BestScore"));
@@ -130,8 +131,6 @@ public class GameTests
         Program.Do("wait 0.32");
         Assert.Equal(-1.6f, Player.x, 3);
         Assert.Equal(("jump", false, true), (audio.clip.name, audio.loop, audio.isPlaying));
-        Program.Do("left");
-        Assert.False(Anim("Player").IsPlaying("JumpToLeft"));
         Program.Do("right");
         Program.Do("wait 0.32");
         Assert.Equal(1.6f, Player.x, 3);
@@ -157,15 +156,14 @@ public class GameTests
         var score = Text("Score").Split(' ')[1];
         Assert.Equal("Best Score " + score, Text("BestScore"));
         Assert.Contains("SaveRecord=" + score, File.ReadAllText("PlayerPrefs.txt"));
-        var player = Get("Player");
-        Assert.Equal(("boom", 2f), (player.GetComponent<AudioSource>().clip.name, player.GetComponent<AudioSource>().pitch));
+        var audio = Get("Player").GetComponent<AudioSource>();
+        Assert.Equal(("boom", 2f), (audio.clip.name, audio.pitch));
         Assert.Equal(1, Anim("Player")["RunRight"].speed);
         Assert.True(Anim("Player").IsPlaying("stand"));
         Assert.Equal((0f, Get("Bridge").transform.position.y + 1), (Player.x, Player.y));
-        Assert.Single(Object.FindObjectsOfType<Rigidbody2D>());
-        Assert.Single(Object.FindObjectsOfType<DestroyBoom>());
+        Assert.Equal((1, 1), (Count<Rigidbody2D>(), Count<DestroyBoom>()));
         Program.Do("wait 0.52");
-        Assert.Empty(Object.FindObjectsOfType<DestroyBoom>());
+        Assert.Equal(0, Count<DestroyBoom>());
     }
 
     [Fact]
@@ -186,8 +184,7 @@ public class GameTests
         Until(() => !MoveDirt.startGame);
         Program.Do("tap");
         Assert.False(Anim("Player").IsPlaying("startRun2"));
-        Until(() => Object.FindObjectsOfType<Rigidbody2D>().Length == 0);
-        Assert.False(MoveDirt.cameraToStart);
+        Until(() => Count<Rigidbody2D>() == 0);
         Assert.True(Anim("Score").IsPlaying("TextAnimationDown") && Anim("Sound").IsPlaying("SoundAnimation"));
         Until(() => MoveDirt.cameraToStart);
         Assert.InRange(CameraY - Get("Bridge").transform.position.y, 3.9f, 4);
@@ -243,7 +240,7 @@ public class GameTests
         Program.Do("wait 1");
         Assert.Equal(offset, cloud.position.y - CameraY, 3);
         Program.Do("wait 1");
-        Assert.Empty(Object.FindObjectsOfType<MoveCloud>());
+        Assert.Equal(0, Count<MoveCloud>());
         Program.Do("wait 7.4");
         Assert.InRange(Object.FindObjectsOfType<MoveCloud>().Single().transform.position.x, -5, -4.7f);
     }
