@@ -38,6 +38,7 @@ public static class Program
         var audio = player.AddComponent<AudioSource>();
         audio.clip = new AudioClip("run");
         audio.loop = true;
+        audio.pitch = 2; // the pitch that a crash resets to
         audio.Play();
         var dirt = new[] { Obj("DirtRight1", 2.2f, 0, 1, 12), Obj("DirtRight2", 2.2f, 12, 1, 12), Obj("DirtLeft1", -2.2f, 0, 1, 12), Obj("DirtLeft2", -2.2f, 12, 1, 12) };
         var contr = Obj("contr", 0, 0, 0.2f, 10, sprite: false);

@@ -242,6 +242,8 @@ namespace UnityEngine
         const string FileName = "PlayerPrefs.txt";
         static Dictionary<string, int> values;
 
+        static PlayerPrefs() => Load();
+
         internal static void Load() => values = File.Exists(FileName)
             ? File.ReadAllLines(FileName).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
             : new Dictionary<string, int>();
@@ -267,8 +269,6 @@ namespace UnityEngine
         internal static int frame;
         static List<Routine> routines = new List<Routine>();
         static HashSet<(BoxCollider2D, BoxCollider2D)> touching = new HashSet<(BoxCollider2D, BoxCollider2D)>();
-
-        static Engine() => PlayerPrefs.Load();
 
         internal static GameObject[] Live() => scene.Where(g => g.activeInHierarchy).ToArray();
 
