@@ -106,10 +106,11 @@ public static class Program
 
     public static string Status()
     {
-        var player = GameObject.Find("Player").transform.position;
+        var playerObject = GameObject.Find("Player");
+        var player = playerObject.transform.position;
         var ahead = Object.FindObjectsOfType<ControllObstacle>().Select(o => o.transform.position).Where(p => p.y > player.y)
             .OrderBy(p => p.y).Select(p => (p.x < 0 ? "left " : "right ") + F(p.y - player.y));
-        string clip = playerClips.FirstOrDefault(GameObject.Find("Player").GetComponent<Animation>().IsPlaying) ?? "none";
+        string clip = playerClips.FirstOrDefault(playerObject.GetComponent<Animation>().IsPlaying) ?? "none";
         return $"t {F(Time.time)} | {Text("Score")} | {Text("BestScore")} | sound {(SoundManager.soundOn ? "on" : "off")}"
             + $" | player {clip} x {F(player.x)} {(ControllerBox.DirectionLeft ? "left" : "right")} | camera y {F(Camera.main.transform.position.y)}"
             + $" | obstacles ahead [{string.Join(", ", ahead)}] | clouds {Count<MoveCloud>()} explosions {Count<DestroyBoom>()} ragdolls {Count<Rigidbody2D>()}";
