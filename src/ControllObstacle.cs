@@ -5,7 +5,7 @@ public class ControllObstacle : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         // Obstacles more than 7 units below the camera have scrolled past and are removed.
-        if (transform.transform.position.y < Camera.main.transform.position.y - 7)
+        if (transform.position.y < Camera.main.transform.position.y - 7)
         {
             Destroy(gameObject);
         }
