@@ -329,11 +329,12 @@ namespace UnityEngine
         static void Collide()
         {
             var boxes = Object.FindObjectsOfType<BoxCollider2D>();
+            var bounds = boxes.Select(box => new Bounds(box.transform.position, box.size)).ToArray();
             var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             for (int i = 0; i < boxes.Length; i++)
                 for (int j = i + 1; j < boxes.Length; j++)
                 {
-                    Bounds a = new Bounds(boxes[i].transform.position, boxes[i].size), b = new Bounds(boxes[j].transform.position, boxes[j].size);
+                    Bounds a = bounds[i], b = bounds[j];
                     float x0 = Math.Max(a.min.x, b.min.x), x1 = Math.Min(a.max.x, b.max.x);
                     float y0 = Math.Max(a.min.y, b.min.y), y1 = Math.Min(a.max.y, b.max.y);
                     if (x0 >= x1 || y0 >= y1 || !now.Add((boxes[i], boxes[j])) || touching.Contains((boxes[i], boxes[j])))
